@@ -6,15 +6,9 @@ using SailPlayPlugin.App.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Awesome.Iiko.ViewSession.Factories.Sales;
-using Awesome.Iiko.ViewSession.Factories.Sales.ViewModels;
 using Resto.Front.Api.Data.Orders.GuestBlocks;
-using SailPlayPlugin.App.Extensions.Reports;
 using SailPlayPlugin.API.Modules.Features.Marketings.Requests;
-using SailPlayPlugin.App.Commands;
-using SailPlayPlugin.API.Modules.Features.Marketings.Factories;
 using Resto.Front.Api.Editors;
-using Awesome.Iiko.Abstract.Contracts.Clients.V5_9.Models;
 using Resto.Front.Api.Exceptions;
 
 namespace SailPlayPlugin.App.Extensions.Order
