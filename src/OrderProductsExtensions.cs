@@ -165,7 +165,7 @@ namespace SailPlayPlugin.App.Extensions.Order
             //Проставляем признак того, что позиций в заказе - подарок
             order.SetPositionAsGift(itemId, operationService);
 
-            return order;
+            return order.GetCurrentVersion();
         }
     }
 }
