@@ -84,13 +84,13 @@ namespace SailPlayPlugin.App.Extensions.Order
         {
             try
             {
-                var calcResponceContent = order.GetMarketingActionCalcData();
+                var calcResponseContent = order.GetMarketingActionCalcData();
 
                 operationService = operationService ?? PluginContext.Operations;
 
                 // Each gift expands into one entry per sku, each carrying the gift's price or 0. A
                 // gift with no skus adds nothing. A missing calc response skips the whole step.
-                calcResponceContent?
+                calcResponseContent?
                     .GetGiftProducts()
                     .SelectMany(item => (IEnumerable<object>)(item?.Skus?.Select(sku => new { Sku = sku, Price = item?.GiftPrice ?? decimal.Zero }))
                     ?? Enumerable.Empty<object>())
