@@ -92,7 +92,7 @@ namespace SailPlayPlugin.App.Extensions.Order
                 // gift with no skus adds nothing. A missing calc response skips the whole step.
                 calcResponseContent?
                     .GetGiftProducts()
-                    .SelectMany(item => (IEnumerable<object>)(item?.Skus?.Select(sku => new { Sku = sku, Price = item?.GiftPrice ?? decimal.Zero }))
+                    .SelectMany(item => item?.Skus?.Select(sku => new { Sku = sku, Price = item?.GiftPrice ?? decimal.Zero })
                     ?? Enumerable.Empty<object>())
                     .ToList<dynamic>()
                     .ForEach(item =>
